@@ -69,7 +69,7 @@ namespace de.lorvetor.belvatra.mediator
 		{
 			m_document = new XmlDocument ();
 			m_document.XmlResolver = null;
-			m_document.Load (Path.Combine (GetRealPath (SubstitutionPathType.CONFIG), m_filename));
+			m_document.Load (Path.Combine (GetRealPath (SubstitutionPathType.PropertyPath), m_filename));
 		}
 
 		public void ClearDocument ()
@@ -158,7 +158,7 @@ namespace de.lorvetor.belvatra.mediator
 					return ((PathFieldContent) m_paths[i]).substitutionPathType;
 				}
 			}
-			return SubstitutionPathType.UNKNOWN;
+			return SubstitutionPathType.Null;
 		}
 
 		/// <summary>

@@ -21,19 +21,20 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal("Start", start.Text);
 			Assert.Equal("Exit", TestHelper.Field<Button>(view, "button2").Text);
 
-			start.PerformClick();
+			TestHelper.Click(start);
 			Assert.True(disclaimer.Visible);
 			Assert.Contains("position", TestHelper.Field<Label>(disclaimer, "label1").Text);
-			TestHelper.Field<Button>(disclaimer, "button2").PerformClick();
+			TestHelper.Click(TestHelper.Field<Button>(disclaimer, "button2"));
 			Assert.False(disclaimer.Visible);
 			Assert.False(TestHelper.Field<bool>(view, "m_running"));
 
-			start.PerformClick();
-			TestHelper.Field<Button>(disclaimer, "button1").PerformClick();
+			TestHelper.Click(start);
+			TestHelper.Click(TestHelper.Field<Button>(disclaimer, "button1"));
 			Assert.False(disclaimer.Visible);
 			Assert.True(TestHelper.Field<bool>(view, "m_running"));
 			Assert.False(TestHelper.Field<Label>(view, "label3").Visible);
-			view.Close();
+			Assert.Contains("Position started", TestHelper.Field<TextBox>(view, "textBox1").Text);
+			TestHelper.Field<Mediator>(view, "m_mediator").Exit();
 		}
 
 		[Fact]

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using de.lorvetor.belvatra.interfaces;
+using de.lorvetor.belvatra.mediator;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +24,35 @@ namespace de.lorvetor.belvatra.tests
 		public static void Call(object owner, string name, params object[] args)
 		{
 			owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, args);
+		}
+
+		/// <summary>
+		/// Clicks a control as a user does
+		/// </summary>
+		public static void Click(Control control)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] {EventArgs.Empty});
+		}
+
+		/// <summary>
+		/// Starts the program from the shipped system.xml as a user does: Start, then accept the disclaimer
+		/// </summary>
+		public static MediatorView StartProgram(out IMediator mediator)
+		{
+			MediatorView view = new MediatorView();
+			view.Show();
+			Click(Field<Button>(view, "button1"));
+			Click(Field<Button>(Field<Form>(view, "m_disclaimerView"), "button1"));
+			mediator = Field<Mediator>(view, "m_mediator");
+			return view;
+		}
+
+		/// <summary>
+		/// The configuration of a module as the mediator gives it
+		/// </summary>
+		public static IConfiguration ModuleConfiguration(Mediator mediator, string fileName)
+		{
+			return new Configuration(fileName, Field<Configuration>(mediator, "m_baseConfiguration"));
 		}
 
 		/// <summary>

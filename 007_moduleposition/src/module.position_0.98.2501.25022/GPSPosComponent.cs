@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.IO.Ports;
 using System.Collections;
-using de.lorvetor.belvatra.modules.position.def;
 
 namespace de.lorvetor.belvatra.modules.position
 {

@@ -16,7 +16,7 @@ namespace de.lorvetor.belvatra.modules.position
 		private String m_moduleName = null;
 		private String m_dllName = null;
 		private int m_moduleId = -1;
-		private LifeCycleState m_state = LifeCycleState.NOT_INITIALIZED;
+		private LifeCycleState m_state = LifeCycleState.Created;
 		private Timer m_eventTimer = null;
 		private int m_updateTime = 1000;
 		private IPosComponent m_posComponent = null;
@@ -55,7 +55,7 @@ namespace de.lorvetor.belvatra.modules.position
 			String language = m_configuration.GetValueAsString("general","language");
 			m_view.SetLanguage(language);
 			
-			m_state = LifeCycleState.INITIALIZED;
+			m_state = LifeCycleState.Initiated;
 			m_eventTimer = null;
 			m_posComponent = null;
 			m_coordinateConverter = new CoordinateConverter(m_configuration);
@@ -110,10 +110,10 @@ namespace de.lorvetor.belvatra.modules.position
 
 		public void Start()
 		{
-			if (m_state != LifeCycleState.STARTED)
+			if (m_state != LifeCycleState.Started)
 			{
 				m_mediator.AddEventListener(typeof(PositionEvent), new ModuleEventHandler(this.HandlePositionEvent),m_moduleId);
-				m_state = LifeCycleState.STARTED;
+				m_state = LifeCycleState.Started;
 			    TimerCallback callback = new TimerCallback(SendPositionEvent);
 			    m_eventTimer = new Timer(callback,null,m_updateTime,m_updateTime);
             
@@ -126,7 +126,7 @@ namespace de.lorvetor.belvatra.modules.position
 		
 		public void Pause()
 		{
-			if (m_state != LifeCycleState.PAUSED)
+			if (m_state != LifeCycleState.Paused)
 			{
 				m_mediator.RemoveEventListener(typeof(PositionEvent),m_moduleId);
                 if (m_posComponent != null)
@@ -138,13 +138,13 @@ namespace de.lorvetor.belvatra.modules.position
                     m_eventTimer.Dispose();
                     m_eventTimer = null;
                 }
-				m_state = LifeCycleState.PAUSED;
+				m_state = LifeCycleState.Paused;
 			}
 		}
 		
 		public void Stop()
 		{
-			if (m_state != LifeCycleState.STOPPED)
+			if (m_state != LifeCycleState.Stopped)
 			{
 			    if (m_eventTimer != null)
 			    {
@@ -161,7 +161,7 @@ namespace de.lorvetor.belvatra.modules.position
                 }
 
 				m_mediator.RemoveAllEventListeners(m_moduleId);
-				m_state = LifeCycleState.STOPPED;
+				m_state = LifeCycleState.Stopped;
 			}
 		}
 
@@ -482,7 +482,7 @@ namespace de.lorvetor.belvatra.modules.position
 				if (m_viewShowed == true)
 				{
 					PositionEvent positionEvent = (PositionEvent)eventObject;
-					if (positionEvent.GetPosition().GetCoordinateType() == CoordinateType.gk)
+					if (positionEvent.GetPosition().GetCoordinateType() == CoordinateType.GK)
 					{
 						PositionModuleShowPositionGK showpositionGK = new PositionModuleShowPositionGK(m_view.ShowPositionGK);
 						m_view.Invoke(showpositionGK,new Object[] {(Double)positionEvent.GetX(),(Double)positionEvent.GetY() });

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using de.lorvetor.belvatra.events;
 using de.lorvetor.belvatra.interfaces;
 using de.lorvetor.belvatra.mediator;
+using de.lorvetor.belvatra.modules.map;
 using Xunit;
 
 namespace de.lorvetor.belvatra.tests
@@ -34,7 +35,16 @@ namespace de.lorvetor.belvatra.tests
 			Assert.True(TestHelper.Field<bool>(view, "m_running"));
 			Assert.False(TestHelper.Field<Label>(view, "label3").Visible);
 			Assert.Contains("Position started", TestHelper.Field<TextBox>(view, "textBox1").Text);
-			TestHelper.Field<Mediator>(view, "m_mediator").Exit();
+
+			// the main module is shown, its exit button hides it, Start shows it again
+			IMediator mediator = TestHelper.Field<Mediator>(view, "m_mediator");
+			Form map = TestHelper.Field<Form>(TestHelper.Module<MapModule>(mediator, "Map"), "m_view");
+			Assert.True(map.Visible);
+			TestHelper.Click(TestHelper.Field<Control>(map, "pictureBox1"));
+			Assert.False(map.Visible);
+			TestHelper.Click(start);
+			Assert.True(map.Visible);
+			TestHelper.ExitProgram(mediator);
 		}
 
 		[Fact]

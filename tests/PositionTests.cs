@@ -45,7 +45,7 @@ namespace de.lorvetor.belvatra.tests
 			TestHelper.StartProgram(out mediator);
 			mediator.AddEventListener(typeof(PositionEvent), new ModuleEventHandler(CollectEvent), 99);
 			Assert.True(TestHelper.WaitFor(delegate { return FirstValidEvent() != null; }, 10));
-			mediator.Exit();
+			TestHelper.ExitProgram(mediator);
 
 			// the walk stands at Marienplatz for its first 20 s:
 			// echo "48.13743 11.57549 0" | cs2cs -f %.3f EPSG:4326 EPSG:31468
@@ -63,17 +63,11 @@ namespace de.lorvetor.belvatra.tests
 			IMediator mediator;
 			TestHelper.StartProgram(out mediator);
 			mediator.ShowModule("Position", -1);
-			PositionModuleView view = null;
-			foreach (Form form in Application.OpenForms)
-			{
-				if (form is PositionModuleView)
-				{
-					view = (PositionModuleView) form;
-				}
-			}
-			PositionModule module = TestHelper.Field<PositionModule>(view, "m_parent");
+			PositionModule module = TestHelper.Module<PositionModule>(mediator, "Position");
+			PositionModuleView view = TestHelper.Field<PositionModuleView>(module, "m_view");
 			Assert.True(view.Visible);
-			Assert.True(TestHelper.WaitFor(delegate { return TestHelper.Field<Label>(view, "labelPositionGK").Text.StartsWith("GK x: 44685"); }, 10));
+			Assert.True(TestHelper.WaitFor(delegate { return TestHelper.Field<Label>(view, "labelDetails").Text != ""; }, 10));
+			Assert.StartsWith("GK x: 44685", TestHelper.Field<Label>(view, "labelPositionGK").Text);
 			Assert.StartsWith("$GP", TestHelper.Field<Label>(view, "labelInfo").Text);
 			Assert.Contains("Quality: 1  Satellites: 8", TestHelper.Field<Label>(view, "labelDetails").Text);
 
@@ -91,7 +85,7 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal(LifeCycleState.Paused, module.GetState());
 			TestHelper.Click(TestHelper.Field<Button>(view, "buttonClose"));
 			Assert.False(view.Visible);
-			mediator.Exit();
+			TestHelper.ExitProgram(mediator);
 		}
 
 		[Fact]

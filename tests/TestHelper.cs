@@ -16,6 +16,8 @@ namespace de.lorvetor.belvatra.tests
 	/// </summary>
 	static class TestHelper
 	{
+		private static IMediator s_program;
+
 		public static T Field<T>(object owner, string name)
 		{
 			return (T) owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
@@ -39,12 +41,48 @@ namespace de.lorvetor.belvatra.tests
 		/// </summary>
 		public static MediatorView StartProgram(out IMediator mediator)
 		{
+			if (s_program != null)
+			{
+				// a test that failed left its program running
+				ExitProgram(s_program);
+			}
 			MediatorView view = new MediatorView();
 			view.Show();
 			Click(Field<Button>(view, "button1"));
 			Click(Field<Button>(Field<Form>(view, "m_disclaimerView"), "button1"));
 			mediator = Field<Mediator>(view, "m_mediator");
+			s_program = mediator;
 			return view;
+		}
+
+		/// <summary>
+		/// Exits the program as Exit does and closes the log file the map module keeps open till the process ends
+		/// </summary>
+		public static void ExitProgram(IMediator mediator)
+		{
+			s_program = null;
+			mediator.Exit();
+			CloseLog(Module<de.lorvetor.belvatra.modules.map.MapModule>(mediator, "Map"));
+		}
+
+		public static void CloseLog(de.lorvetor.belvatra.modules.map.MapModule map)
+		{
+			Field<Log>(map, "log").Close();
+		}
+
+		/// <summary>
+		/// The module of that name the mediator runs
+		/// </summary>
+		public static T Module<T>(IMediator mediator, string name)
+		{
+			foreach (IModule module in Field<System.Collections.ArrayList>(mediator, "m_modules"))
+			{
+				if (module.GetName() == name)
+				{
+					return (T) module;
+				}
+			}
+			return default(T);
 		}
 
 		/// <summary>

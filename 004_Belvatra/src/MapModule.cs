@@ -94,7 +94,7 @@ namespace de.lorvetor.belvatra.modules.map
 			m_moduleName = null;
 			m_dllName = null;
 			m_moduleId = -1;
-			m_state = LifeCycleState.NotInitialized;
+			m_state = LifeCycleState.Created;
 			m_configuration = null;
 
 			m_mapCenterPosition = new Position3D();
@@ -179,7 +179,7 @@ namespace de.lorvetor.belvatra.modules.map
 			m_CMPP = m_imageFactory.GetCMPP();
 
 			// generate view
-			m_state = LifeCycleState.Initialized;
+			m_state = LifeCycleState.Initiated;
 			m_currentMap = new Map();
 			m_view = new MapModuleView(this, m_configuration);
 			m_view.SetLanguage(m_configuration.GetValueAsString("general", "language"));
@@ -198,7 +198,7 @@ namespace de.lorvetor.belvatra.modules.map
 		/// </summary>
 		public void Start()
 		{
-			if(m_state != LifeCycleState.Running)
+			if(m_state != LifeCycleState.Started)
 			{
 				// add some event listener
 				m_mediator.AddEventListener(typeof(PositionEvent), new ModuleEventHandler(this.HandlePositionEvent), m_moduleId);
@@ -208,7 +208,7 @@ namespace de.lorvetor.belvatra.modules.map
 				m_mediator.AddEventListener(typeof(RouteLoadedEvent), new ModuleEventHandler(this.HandleRouteLoadedEvent), m_moduleId);
 				m_mediator.AddEventListener(typeof(SendTrackEvent), new ModuleEventHandler(this.HandleSendTrackEvent), m_moduleId);
 
-				m_state = LifeCycleState.Running;
+				m_state = LifeCycleState.Started;
 			}
 		}
 
@@ -477,7 +477,7 @@ namespace de.lorvetor.belvatra.modules.map
 			// parameter for process
 			PositionEvent pe = (PositionEvent)eventObject;
 			Position3D pos = new Position3D(pe.GetPosition());
-			if(pos.IsValid() && ((pos.GetCoordinateType()) == CoordinateType.GAUSS_KRUEGER))
+			if(pos.IsValid() && ((pos.GetCoordinateType()) == CoordinateType.GK))
 			{
 				// check for position jump
 				if(!PositionJump(pos))

@@ -65,6 +65,8 @@ namespace de.lorvetor.belvatra.modules.map
 
 				// query for all files in this directory
                 string[] files = Directory.GetFiles(path);
+                // Map.AddMapObject needs the tiles in name order
+                Array.Sort(files);
                 string[] splittedFileName, splittedMap;
                 string fileName, map;
                 bool firstCMPPSet = false;

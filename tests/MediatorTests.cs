@@ -15,7 +15,7 @@ namespace de.lorvetor.belvatra.tests
 		[Fact]
 		public void StartShowsDisclaimerAndOnlyAcceptingRunsTheMediator()
 		{
-			MediatorView view = new MediatorView();
+			MediatorView view = TestHelper.NewProgram();
 			view.Show();
 			Button start = TestHelper.Field<Button>(view, "button1");
 			Form disclaimer = TestHelper.Field<Form>(view, "m_disclaimerView");

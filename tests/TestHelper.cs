@@ -39,7 +39,24 @@ namespace de.lorvetor.belvatra.tests
 		/// <summary>
 		/// Starts the program from the shipped system.xml as a user does: Start, then accept the disclaimer
 		/// </summary>
-		public static MediatorView StartProgram(out IMediator mediator)
+		public static MediatorView StartProgram(out IMediator mediator, ModuleEventHandler listener = null)
+		{
+			MediatorView view = NewProgram();
+			mediator = Field<Mediator>(view, "m_mediator");
+			if (listener != null)
+			{
+				mediator.AddEventListener(typeof(de.lorvetor.belvatra.events.IEventObject), listener, 99);
+			}
+			view.Show();
+			Click(Field<Button>(view, "button1"));
+			Click(Field<Button>(Field<Form>(view, "m_disclaimerView"), "button1"));
+			return view;
+		}
+
+		/// <summary>
+		/// The main window as Program creates it
+		/// </summary>
+		public static MediatorView NewProgram()
 		{
 			if (s_program != null)
 			{
@@ -47,11 +64,7 @@ namespace de.lorvetor.belvatra.tests
 				ExitProgram(s_program);
 			}
 			MediatorView view = new MediatorView();
-			view.Show();
-			Click(Field<Button>(view, "button1"));
-			Click(Field<Button>(Field<Form>(view, "m_disclaimerView"), "button1"));
-			mediator = Field<Mediator>(view, "m_mediator");
-			s_program = mediator;
+			s_program = Field<Mediator>(view, "m_mediator");
 			return view;
 		}
 

@@ -64,15 +64,15 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
 	}
 	private String getBinPathname(String s, String ext)
 	{
-		return PATHTOXMLSTORAGE+"bin\\"+removeNewlines(s)+ext;
+		return PATHTOXMLSTORAGE+"bin"+Path.DirectorySeparatorChar+removeNewlines(s)+ext;
 	}
 
 	public void setPathToXMLStorage(String path)
 	{
 		PATHTOXMLSTORAGE = path;
-		if (!PATHTOXMLSTORAGE.EndsWith("\\"))
+		if (!PATHTOXMLSTORAGE.EndsWith(Path.DirectorySeparatorChar.ToString()))
 		{
-			PATHTOXMLSTORAGE += "\\";
+			PATHTOXMLSTORAGE += Path.DirectorySeparatorChar;
 		}
 	}
 	#endregion

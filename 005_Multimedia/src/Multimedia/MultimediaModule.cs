@@ -9,9 +9,7 @@ namespace de.lorvetor.belvatra.modules.multimedia
     using de.lorvetor.belvatra.interfaces;
     using de.lorvetor.belvatra.XMLImportBelmevia.Content;
     using de.lorvetor.belvatra.XMLImportBelmevia.Content.Audio;
-    using de.lorvetor.belvatra.XMLImportBelmevia.Content.Backup;
     using de.lorvetor.belvatra.XMLImportBelmevia.Content.Image;
-    using de.lorvetor.belvatra.XMLImportBelmevia.Content.StaticText;
     using de.lorvetor.belvatra.XMLImportBelmevia.Content.Text;
     using de.lorvetor.belvatra.XMLImportBelmevia.Poi;
 using de.lorvetor.belvatra.XMLImportBelmevia;
@@ -23,7 +21,7 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
     string m_moduleName = null;
     string m_dllName = null;
     int m_moduleId = -1;
-    LifeCycleState m_state = LifeCycleState.NotStarted;
+    LifeCycleState m_state = LifeCycleState.Created;
     IConfiguration m_configuration = null;
     bool m_viewShowed = false;
     private List<Icontent> currentPoiTextualContentList;
@@ -46,13 +44,13 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
         m_configuration = configuration;
         m_view = new MultimediaModuleView(this,m_configuration);
         m_view.SetLanguage(m_configuration.GetValueAsString("general", "language"));
-        m_state = LifeCycleState.Initialized;
+        m_state = LifeCycleState.Initiated;
         m_configuration.ClearDocument();
     }
 
     public void Start()
     {
-        if (m_state != LifeCycleState.Running)
+        if (m_state != LifeCycleState.Started)
         {
             m_mediator.AddEventListener(typeof(ShowPoiEvent), new ModuleEventHandler(HandleShowPoiEvent), m_moduleId);
             m_mediator.AddEventListener(typeof(ContextEvent), new ModuleEventHandler(HandleContextEvent), m_moduleId);
@@ -61,7 +59,7 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
             m_configuration.ClearDocument();
             
             
-            m_state = LifeCycleState.Running;
+            m_state = LifeCycleState.Started;
         }
     }
 

@@ -61,6 +61,7 @@ public class MultimediaModuleView :System.Windows.Forms.Form
 
         // Use this structure when you call the CreateProcess
         // function to get information about the new process.
+        [StructLayout(LayoutKind.Sequential)]
         public class ProcessInfo {
            public IntPtr hProcess;
            public IntPtr hThread;

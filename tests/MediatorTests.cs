@@ -44,7 +44,12 @@ namespace de.lorvetor.belvatra.tests
 			Assert.False(map.Visible);
 			TestHelper.Click(start);
 			Assert.True(map.Visible);
+
+			// Exit quits: its windows close; the mediator's Exit stops the modules too
+			TestHelper.Click(TestHelper.Field<Button>(view, "button2"));
+			Assert.True(TestHelper.WaitFor(delegate { return view.IsDisposed; }, 5));
 			TestHelper.ExitProgram(mediator);
+			Assert.Equal(LifeCycleState.Stopped, TestHelper.Module<IModule>(mediator, "Position").GetState());
 		}
 
 		[Fact]

@@ -62,7 +62,7 @@ namespace de.lorvetor.belvatra.tests
 		{
 			IMediator mediator;
 			TestHelper.StartProgram(out mediator);
-			mediator.ShowModule("Position", -1);
+			mediator.SendEvent(this, new ShowModuleEvent("Position"));
 			PositionModule module = TestHelper.Module<PositionModule>(mediator, "Position");
 			PositionModuleView view = TestHelper.Field<PositionModuleView>(module, "m_view");
 			Assert.True(view.Visible);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using de.lorvetor.belvatra.helper;
 using de.lorvetor.belvatra.interfaces;
 using de.lorvetor.belvatra.mediator;
@@ -11,9 +10,7 @@ namespace de.lorvetor.belvatra.tests
 	{
 		private static CoordinateConverter Converter()
 		{
-			Configuration baseConfiguration = new Configuration("_$_", "$", ';', ".");
-			baseConfiguration.AddPath(SubstitutionPathType.PropertyPath, "config", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
-			return new CoordinateConverter(new Configuration("test_module.xml", baseConfiguration));
+			return new CoordinateConverter(TestHelper.ModuleConfiguration(new Mediator(null), "test_module.xml"));
 		}
 
 		[Fact]

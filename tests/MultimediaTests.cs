@@ -19,14 +19,20 @@ namespace de.lorvetor.belvatra.tests
 		private MultimediaModule m_module;
 		private MultimediaModuleView m_view;
 
+		private MediatorView StartProgram()
+		{
+			MediatorView mediatorView = TestHelper.StartProgram(out m_mediator);
+			m_module = TestHelper.Module<MultimediaModule>(m_mediator, "Multimedia");
+			m_view = TestHelper.Field<MultimediaModuleView>(m_module, "m_view");
+			return mediatorView;
+		}
+
 		/// <summary>
 		/// Starts the program and selects a poi of the sample route as a click on the map does
 		/// </summary>
 		private MediatorView ShowSamplePoi(int id)
 		{
-			MediatorView mediatorView = TestHelper.StartProgram(out m_mediator);
-			m_module = TestHelper.Module<MultimediaModule>(m_mediator, "Multimedia");
-			m_view = TestHelper.Field<MultimediaModuleView>(m_module, "m_view");
+			MediatorView mediatorView = StartProgram();
 			m_mediator.SendEvent(this, new SelectedPoiEvent(new MapPoi(id, null, null)));
 			return mediatorView;
 		}
@@ -98,9 +104,7 @@ namespace de.lorvetor.belvatra.tests
 		[Fact]
 		public void ContextDropsContentsOfSwitchedOffContextsButNotTheFirstWhichIsShownAsImage()
 		{
-			TestHelper.StartProgram(out m_mediator);
-			m_module = TestHelper.Module<MultimediaModule>(m_mediator, "Multimedia");
-			m_view = TestHelper.Field<MultimediaModuleView>(m_module, "m_view");
+			StartProgram();
 			Context context = new Context();
 			ContextEntry contents = new ContextEntry("Content", "1");
 			contents.AddSubEntry(new ContextEntry("History", "0", "ctx_history"));

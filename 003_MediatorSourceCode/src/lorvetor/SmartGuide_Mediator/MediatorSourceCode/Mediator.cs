@@ -15,7 +15,7 @@ namespace de.lorvetor.belvatra.mediator
 	public class Mediator : IMediator
 	{
 		private MediatorView m_view;
-		private string m_basePath;
+		private ConfigReader m_systemReader;
 		private Configuration m_baseConfiguration;
 		private Configuration m_mediatorConfiguration;
 		private string m_mainModuleName;
@@ -31,9 +31,11 @@ namespace de.lorvetor.belvatra.mediator
 			m_view = view;
 			m_modules = new ArrayList();
 			m_eventFields = new ArrayList();
-			m_basePath = AppDomain.CurrentDomain.BaseDirectory;
+			string basePath = AppDomain.CurrentDomain.BaseDirectory;
 
-			ConfigReader reader = new ConfigReader(Path.Combine(m_basePath, "system.xml"));
+			// Run reads the modules from the same document
+			ConfigReader reader = new ConfigReader(Path.Combine(basePath, "system.xml"));
+			m_systemReader = reader;
 			m_baseConfiguration = new Configuration(reader.GetValue("settings", "valueprefix"),
 				reader.GetValue("settings", "substitutionpathprefix"),
 				reader.GetValue("settings", "splitchar")[0],
@@ -45,12 +47,11 @@ namespace de.lorvetor.belvatra.mediator
 			for (int i = 0; i < types.Length; i++)
 			{
 				SubstitutionPathType type = (SubstitutionPathType) Enum.Parse(typeof(SubstitutionPathType), types[i], true);
-				m_baseConfiguration.AddPath(type, substitutions[i], Path.GetFullPath(Path.Combine(m_basePath, realPaths[i])));
+				m_baseConfiguration.AddPath(type, substitutions[i], Path.GetFullPath(Path.Combine(basePath, realPaths[i])));
 			}
 
 			m_mediatorConfiguration = new Configuration(reader.GetValue("mediator", "configfile"), m_baseConfiguration);
 			m_mainModuleName = reader.GetValue("mediator", "mainmodule");
-			reader.ClearDocument();
 
 			AddEventListener(typeof(MessageEvent), new ModuleEventHandler(HandleMessageEvent), -1);
 			AddEventListener(typeof(ShowModuleEvent), new ModuleEventHandler(HandleShowModuleEvent), -1);
@@ -66,11 +67,10 @@ namespace de.lorvetor.belvatra.mediator
 		/// </summary>
 		public void Run()
 		{
-			ConfigReader reader = new ConfigReader(Path.Combine(m_basePath, "system.xml"));
-			string[] names = reader.GetValues("module", "name");
-			string[] dllNames = reader.GetValues("module", "dll");
-			string[] configFiles = reader.GetValues("module", "configfile");
-			reader.ClearDocument();
+			string[] names = m_systemReader.GetValues("module", "name");
+			string[] dllNames = m_systemReader.GetValues("module", "dll");
+			string[] configFiles = m_systemReader.GetValues("module", "configfile");
+			m_systemReader.ClearDocument();
 
 			for (int i = 0; i < names.Length; i++)
 			{

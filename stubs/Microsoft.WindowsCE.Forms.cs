@@ -10,7 +10,6 @@ namespace Microsoft.WindowsCE.Forms
 	/// </summary>
 	public enum HardwareKeys
 	{
-		None,
 		ApplicationKey1,
 		ApplicationKey2,
 		ApplicationKey3,

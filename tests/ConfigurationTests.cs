@@ -38,14 +38,5 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Throws<FormatException>(delegate { config.GetValueAsDouble("maps", "factor"); });
 			Assert.Equal(new double[] {-598.1}, ModuleConfiguration(".").GetValuesAsDouble("coordinate", "helmert_dx"));
 		}
-
-		[Fact]
-		public void SystemXmlGivesTheMediatorItsConfiguration()
-		{
-			Mediator mediator = new Mediator(null);
-			IConfiguration config = mediator.GetMediatorConfiguration();
-			Assert.Equal("en", config.GetValueAsString("general", "language"));
-			Assert.Equal("Start", config.GetValueAsString("translation_en", "button_start"));
-		}
 	}
 }

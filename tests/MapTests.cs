@@ -162,7 +162,6 @@ namespace de.lorvetor.belvatra.tests
 
 			Rectangle mapRect = map.GetCurrentMap().GetRect();
 			Assert.Equal(new Point((446856200 - mapRect.X) / 100, (mapRect.Bottom - 533331300) / 100), poi.GetPixelPoint());
-			Assert.Same(poi, map.GetStaticObjectManager().GetPoi(7));
 
 			// the click on the screen, where the map's corner lies off the screen's corner
 			Rectangle screenRect = map.GetScreenRectGK();

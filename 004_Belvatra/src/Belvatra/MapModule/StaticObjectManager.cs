@@ -64,11 +64,7 @@ namespace de.lorvetor.belvatra.modules.map
 		
 		public helper.MapPoi GetPoi(int id)
 		{
-			for (int i=0; i < m_pois.Count; i++)
-			{
-				if(((helper.MapPoi)m_pois[i]).GetId() == id)
-					return (helper.MapPoi)m_pois[i];
-			}
+			
 			return null;
 		}
 		

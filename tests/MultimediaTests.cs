@@ -59,6 +59,7 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal(new string[] {"Glockenspiel"}, Items("audioListBox"));
 			Assert.Equal(new string[] {"Column of Mary"}, Items("imageListBox"));
 			Assert.Contains("Content displayed", TestHelper.Field<TextBox>(mediatorView, "textBox1").Text);
+			Assert.Contains("POI displayed: Marienplatz", TestHelper.Field<TextBox>(mediatorView, "textBox1").Text);
 			TestHelper.ExitProgram(m_mediator);
 		}
 

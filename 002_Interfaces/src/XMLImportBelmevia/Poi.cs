@@ -46,6 +46,11 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia.Poi
 		{
 			return m_contentObjects;
 		}
+
+		public override String ToString()
+		{
+			return title;
+		}
 	}
 
 	/// <summary>

@@ -11,7 +11,12 @@ namespace de.lorvetor.belvatra.tests
 	{
 		private static Configuration ModuleConfiguration(string decimalSeparator)
 		{
-			Configuration baseConfiguration = new Configuration("_$_", "$", ';', decimalSeparator);
+			return ModuleConfiguration("_$_", ';', decimalSeparator);
+		}
+
+		private static Configuration ModuleConfiguration(string valuePrefix, char splitChar, string decimalSeparator)
+		{
+			Configuration baseConfiguration = new Configuration(valuePrefix, "$", splitChar, decimalSeparator);
 			baseConfiguration.AddPath(SubstitutionPathType.PropertyPath, "config", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
 			baseConfiguration.AddPath(SubstitutionPathType.DataPath, "data", "/first");
 			baseConfiguration.AddPath(SubstitutionPathType.DataPath, "Data", "/srv/data");
@@ -28,6 +33,11 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal(new int[] {500, 1000, 2000}, config.GetValuesAsInt32("maps", "scale"));
 			Assert.Equal(2.5, config.GetValueAsDouble("maps", "factor"));
 			Assert.Null(config.GetValueAsString("maps", "missing"));
+
+			// system.xml's value prefix and split char
+			config = ModuleConfiguration("#_", '|', ".");
+			Assert.Equal(Path.Combine("/srv/data", "maps"), config.GetValueAsString("maps", "otherPath"));
+			Assert.Equal("_$_$data;maps", config.GetValueAsString("maps", "scalesPath"));
 		}
 
 		[Fact]

@@ -372,10 +372,10 @@ namespace de.lorvetor.belvatra.mediator
 		/// <returns></returns>
 		private string ParseRetValue (string retValue)
 		{
-			if (retValue.StartsWith ("_$_"))
+			if (retValue.StartsWith (m_valuePrefix))
 			{
-				retValue = retValue.Remove (0, 3);
-				string [] parts = retValue.Split (";".ToCharArray ());
+				retValue = retValue.Remove (0, m_valuePrefix.Length);
+				string [] parts = retValue.Split (m_splitChar);
 				retValue = "";
 				foreach (string part in parts)
 				{

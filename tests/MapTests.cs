@@ -140,8 +140,12 @@ namespace de.lorvetor.belvatra.tests
 			MapModule map = StartMap();
 			map.ZoomOut();
 			Assert.Equal(100, map.GetCMPP());
+			// without a new position the zoom draws the screen again
+			Bitmap screen = TestHelper.Field<Bitmap>(TestHelper.Field<Form>(map, "m_view"), "m_screenBitmap");
+			Graphics.FromImage(screen).Clear(Color.Red);
 			map.ZoomIn();
 			Assert.Equal(50, map.GetCMPP());
+			Assert.NotEqual(Color.Red.ToArgb(), screen.GetPixel(0, 0).ToArgb());
 			map.ZoomIn();
 			Assert.Equal(50, map.GetCMPP());
 
@@ -197,6 +201,13 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal(new Point(446897300, 533310200), route[1].GetPoint());
 			Rectangle mapRect = map.GetCurrentMap().GetRect();
 			Assert.Equal(new Point((446897300 - mapRect.X) / 100, (mapRect.Bottom - 533310200) / 100), route[1].GetPixelPoint());
+
+			// the view draws the new route at once: a tenth of its way on the screen
+			Rectangle screenRect = map.GetScreenRectGK();
+			int x = (route[0].GetPixelPoint().X * 9 + route[1].GetPixelPoint().X) / 10 + (mapRect.X - screenRect.X) / 100;
+			int y = (route[0].GetPixelPoint().Y * 9 + route[1].GetPixelPoint().Y) / 10 + (screenRect.Bottom - mapRect.Bottom) / 100;
+			Bitmap screen = TestHelper.Field<Bitmap>(TestHelper.Field<Form>(map, "m_view"), "m_screenBitmap");
+			Assert.Equal(Color.DarkRed.ToArgb(), screen.GetPixel(x, y).ToArgb());
 		}
 	}
 }

@@ -366,6 +366,15 @@ namespace de.lorvetor.belvatra.modules.map
 
 				// match other parameters
 				this.MatchNewParameters();
+
+				if(m_viewShowed)
+				{
+					MapModuleUpdateStaticContent umc = new MapModuleUpdateStaticContent(m_view.UpdateStaticContent);
+					m_view.Invoke(umc);
+
+					MapModuleUpdateView umv = new MapModuleUpdateView(m_view.UpdateView);
+					m_view.Invoke(umv);
+				}
 			}
 		}
 
@@ -867,6 +876,12 @@ namespace de.lorvetor.belvatra.modules.map
 				m_imageFactory.SetScale(m_scales[m_currentScale]);
 				m_currentMap = new Map();
 				MatchNewParameters();
+
+				if(m_viewShowed)
+				{
+					MapModuleUpdateView umv = new MapModuleUpdateView(m_view.UpdateView);
+					m_view.Invoke(umv);
+				}
 			}
 		}
 
@@ -881,6 +896,12 @@ namespace de.lorvetor.belvatra.modules.map
 				m_imageFactory.SetScale(m_scales[m_currentScale]);
 				m_currentMap = new Map();
 				MatchNewParameters();
+
+				if(m_viewShowed)
+				{
+					MapModuleUpdateView umv = new MapModuleUpdateView(m_view.UpdateView);
+					m_view.Invoke(umv);
+				}
 			}
 		}
 

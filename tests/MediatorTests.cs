@@ -25,6 +25,9 @@ namespace de.lorvetor.belvatra.tests
 			TestHelper.Click(start);
 			Assert.True(disclaimer.Visible);
 			Assert.Contains("position", TestHelper.Field<Label>(disclaimer, "label1").Text);
+			// without a language it keeps its own texts
+			Form plain = new MediatorDisclaimerView(view, TestHelper.ModuleConfiguration(new Mediator(null), "test_module.xml"));
+			Assert.Equal("Decline", TestHelper.Field<Button>(plain, "button2").Text);
 			TestHelper.Click(TestHelper.Field<Button>(disclaimer, "button2"));
 			Assert.False(disclaimer.Visible);
 			Assert.False(TestHelper.Field<bool>(view, "m_running"));

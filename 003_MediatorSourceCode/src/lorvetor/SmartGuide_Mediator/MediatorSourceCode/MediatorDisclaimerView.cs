@@ -19,10 +19,14 @@ namespace de.lorvetor.belvatra.mediator
 			m_parent = parent;
 			InitializeComponent();
 
-			string transSectionString = "translation_" + config.GetValueAsString("general", "language");
-			label1.Text = config.GetValueAsString(transSectionString, "disclaimer_text");
-			button1.Text = config.GetValueAsString(transSectionString, "button_accept");
-			button2.Text = config.GetValueAsString(transSectionString, "button_decline");
+			// the texts of the language, if there is one
+			if (config.GetValueAsString("general", "language") != null)
+			{
+				string transSectionString = "translation_" + config.GetValueAsString("general", "language");
+				label1.Text = config.GetValueAsString(transSectionString, "disclaimer_text");
+				button1.Text = config.GetValueAsString(transSectionString, "button_accept");
+				button2.Text = config.GetValueAsString(transSectionString, "button_decline");
+			}
 			config.ClearDocument();
 		}
 
@@ -49,6 +53,7 @@ namespace de.lorvetor.belvatra.mediator
 			this.label1.Location = new System.Drawing.Point(4, 13);
 			this.label1.Name = "label1";
 			this.label1.Size = new System.Drawing.Size(233, 236);
+			this.label1.Text = "SmartGuide shows your position, the map and the sights of your route. Its position can be wrong: watch the traffic and your way, not the screen.";
 			// 
 			// button1
 			// 
@@ -56,6 +61,7 @@ namespace de.lorvetor.belvatra.mediator
 			this.button1.Location = new System.Drawing.Point(76, 255);
 			this.button1.Name = "button1";
 			this.button1.Size = new System.Drawing.Size(88, 20);
+			this.button1.Text = "Accept";
 			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// button2
@@ -64,6 +70,7 @@ namespace de.lorvetor.belvatra.mediator
 			this.button2.Location = new System.Drawing.Point(76, 281);
 			this.button2.Name = "button2";
 			this.button2.Size = new System.Drawing.Size(88, 20);
+			this.button2.Text = "Decline";
 			this.button2.Click += new System.EventHandler(this.button2_Click);
 			// 
 			// MediatorDisclaimerView

@@ -366,15 +366,15 @@ namespace de.lorvetor.belvatra.modules.map
 
 				// match other parameters
 				this.MatchNewParameters();
+			}
 
-				if(m_viewShowed)
-				{
-					MapModuleUpdateStaticContent umc = new MapModuleUpdateStaticContent(m_view.UpdateStaticContent);
-					m_view.Invoke(umc);
+			if(m_viewShowed)
+			{
+				MapModuleUpdateStaticContent umc = new MapModuleUpdateStaticContent(m_view.UpdateStaticContent);
+				m_view.Invoke(umc);
 
-					MapModuleUpdateView umv = new MapModuleUpdateView(m_view.UpdateView);
-					m_view.Invoke(umv);
-				}
+				MapModuleUpdateView umv = new MapModuleUpdateView(m_view.UpdateView);
+				m_view.Invoke(umv);
 			}
 		}
 

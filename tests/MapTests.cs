@@ -77,6 +77,13 @@ namespace de.lorvetor.belvatra.tests
 			Assert.Equal(new Rectangle(446850000, 533275000, 25000, 100000), factory.Query(new Rectangle(446855000, 533280000, 10000, 90000)).GetRect());
 
 			Assert.Null(factory.Query(new Rectangle(0, 0, 10, 10)).GetMapObjects());
+
+			// tiles apart and out of order give the map of all of them
+			Map map = new Map();
+			map.AddMapObject(new MapObject(0, new Bitmap(1, 1), new Rectangle(100, 100, 50, 50)));
+			map.AddMapObject(new MapObject(1, new Bitmap(1, 1), new Rectangle(0, 0, 50, 50)));
+			map.AddMapObject(new MapObject(2, new Bitmap(1, 1), new Rectangle(200, 250, 50, 50)));
+			Assert.Equal(new Rectangle(0, 0, 250, 300), map.GetRect());
 		}
 
 		[Fact]
@@ -143,9 +150,12 @@ namespace de.lorvetor.belvatra.tests
 			// without a new position the zoom draws the screen again
 			Bitmap screen = TestHelper.Field<Bitmap>(TestHelper.Field<Form>(map, "m_view"), "m_screenBitmap");
 			Graphics.FromImage(screen).Clear(Color.Red);
+			Bitmap oldMap = TestHelper.Field<Bitmap>(TestHelper.Field<Form>(map, "m_view"), "m_mapBitmap");
 			map.ZoomIn();
 			Assert.Equal(50, map.GetCMPP());
 			Assert.NotEqual(Color.Red.ToArgb(), screen.GetPixel(0, 0).ToArgb());
+			// the map drawn at the old scale is given back
+			Assert.Throws<ArgumentException>(delegate { return oldMap.Width; });
 			map.ZoomIn();
 			Assert.Equal(50, map.GetCMPP());
 

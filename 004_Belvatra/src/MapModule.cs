@@ -874,6 +874,7 @@ namespace de.lorvetor.belvatra.modules.map
 			{
 				m_currentScale++;
 				m_imageFactory.SetScale(m_scales[m_currentScale]);
+				m_currentMap.Clear();
 				m_currentMap = new Map();
 				MatchNewParameters();
 
@@ -894,6 +895,7 @@ namespace de.lorvetor.belvatra.modules.map
 			{
 				m_currentScale--;
 				m_imageFactory.SetScale(m_scales[m_currentScale]);
+				m_currentMap.Clear();
 				m_currentMap = new Map();
 				MatchNewParameters();
 

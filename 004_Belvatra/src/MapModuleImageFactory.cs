@@ -91,6 +91,7 @@ namespace de.lorvetor.belvatra.modules.map
                         {
                             Bitmap tempImage = new Bitmap(files[i]);
                             m_currentCMPP = ((double)Convert.ToInt32(splittedFileName[3]) / tempImage.Width);
+                            tempImage.Dispose();
                             m_tree.SetCMPP(m_currentCMPP);
                             firstCMPPSet = true;
                         }

@@ -56,24 +56,24 @@ namespace de.lorvetor.belvatra.modules.map
 			//for the calculation of the corresponding position on the panel
 			if (m_rect.Top > tmpRect.Top)
 			{
+				m_rect.Height += m_rect.Y - tmpRect.Y;
 				m_rect.Y = tmpRect.Y;
-				m_rect.Height += tmpRect.Height;
 			}
 				
 			if (m_rect.Bottom < tmpRect.Bottom)
 			{
-				m_rect.Height += tmpRect.Height;
+				m_rect.Height = tmpRect.Bottom - m_rect.Y;
 			}
 
 			if (m_rect.Left > tmpRect.Left)
 			{
+				m_rect.Width += m_rect.X - tmpRect.X;
 				m_rect.X = tmpRect.X;
-				m_rect.Width += tmpRect.Width;
 			}			
 				
 			if (m_rect.Right < tmpRect.Right)
 			{
-				m_rect.Width += tmpRect.Width;
+				m_rect.Width = tmpRect.Right - m_rect.X;
 			}
 		}
 		

@@ -32,6 +32,10 @@ namespace de.lorvetor.belvatra.modules.map
 				{
 					components.Dispose();
 				}
+				if(m_bmpOffscreen != null)
+				{
+					m_bmpOffscreen.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -73,8 +77,12 @@ namespace de.lorvetor.belvatra.modules.map
 		protected override void OnPaint( PaintEventArgs pe )
 		{
 			//Gepuffertes Bitmap erzeugen, falls noetig
-			if (m_bmpOffscreen == null)
+			if (m_bmpOffscreen == null || m_bmpOffscreen.Size != this.Size)
+			{
+				if (m_bmpOffscreen != null)
+					m_bmpOffscreen.Dispose();
 				m_bmpOffscreen = new Bitmap(this.Width, this.Height);
+			}
 
 			//Grafik erzeugen fuer das gepufferte Graphics
 			Graphics g = Graphics.FromImage(m_bmpOffscreen);

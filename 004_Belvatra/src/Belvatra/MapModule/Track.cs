@@ -67,7 +67,7 @@ namespace de.lorvetor.belvatra.modules.map
 					//         (only the last m_max_points have to be stored - the others are deleted, if there are any
 					if (m_max_points >= 0 && m_waypoints.Count >= m_max_points)
 					{
-						m_waypoints.RemoveRange(0, m_waypoints.Count + 1 - m_max_points);
+						m_waypoints.RemoveRange(0, System.Math.Min(m_waypoints.Count, m_waypoints.Count + 1 - m_max_points));
 					} 
 					//Everything is ok, so add the new waypoint
 					m_waypoints.Add(newPoint);

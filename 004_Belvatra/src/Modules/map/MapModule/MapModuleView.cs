@@ -451,7 +451,9 @@ namespace de.lorvetor.belvatra.modules.map
 					m_lastPoint.GetPixelPoint().Y + coordY,
 					m_parent.GetUserPositionPixel().X,
 					m_parent.GetUserPositionPixel().Y);
+				pen_track.Dispose();
 			}
+			screenGraphics.Dispose();
 
 			UpdateDynamicContent();
 			
@@ -472,6 +474,7 @@ namespace de.lorvetor.belvatra.modules.map
 					m_cmpp = m_parent.GetCMPP();
 					int bitmapWidth = System.Convert.ToInt32(mapRect.Width/m_cmpp);
 					int bitmapHeight = System.Convert.ToInt32(mapRect.Height/m_cmpp);
+					m_mapBitmap.Dispose();
 					m_mapBitmap = new Bitmap(bitmapWidth, bitmapHeight);
 					Graphics mapGraphics = Graphics.FromImage(m_mapBitmap);
 					mapGraphics.Clear(BackColor);
@@ -508,6 +511,7 @@ namespace de.lorvetor.belvatra.modules.map
 							mapGraphics.DrawLine(pen_grid,x,0,x,m_mapBitmap.Height);
 							x = x+ deltaGridLine;
 						}
+						pen_grid.Dispose();
 					}
 					//draw current route
 					Track route = m_parent.GetCurrentRoute();
@@ -523,6 +527,7 @@ namespace de.lorvetor.belvatra.modules.map
 								wps[i].GetPixelPoint().X,
 								wps[i].GetPixelPoint().Y);
 						}
+						pen_route.Dispose();
 					}
 
 					//draw current track
@@ -539,6 +544,7 @@ namespace de.lorvetor.belvatra.modules.map
 								wps[i].GetPixelPoint().X,
 								wps[i].GetPixelPoint().Y);
 						}
+						pen_track.Dispose();
 						//needed to continue tracking when loading the map again...
 						if(wps.Length > 0)
 						{
@@ -572,12 +578,14 @@ namespace de.lorvetor.belvatra.modules.map
 							mapGraphics.DrawImage(poiBitmap,destRect,0,0,
 								poiBitmap.Width,poiBitmap.Height,GraphicsUnit.Pixel,
 								imageAttributes);
+							imageAttributes.Dispose();
 						}
 						else
 						{
 							mapGraphics.DrawImage(poiBitmap,centerPixel.X,centerPixel.Y);
 						}
 					}
+					mapGraphics.Dispose();
 				}
 			}
 		}
@@ -595,6 +603,8 @@ namespace de.lorvetor.belvatra.modules.map
 						m_lastPoint.GetPixelPoint().Y,
 						waypoint.GetPixelPoint().X,
 						waypoint.GetPixelPoint().Y);
+					pen_track.Dispose();
+					mapGraphics.Dispose();
 
 					m_lastPoint = waypoint;
 				}
@@ -630,11 +640,13 @@ namespace de.lorvetor.belvatra.modules.map
 				mapGraphics.DrawImage(poiBitmap,destRect,0,0,
 					poiBitmap.Width,poiBitmap.Height,GraphicsUnit.Pixel,
 					imageAttributes);
+				imageAttributes.Dispose();
 			}
 			else
 			{
 				mapGraphics.DrawImage(poiBitmap,centerPixel.X,centerPixel.Y);
 			}
+			mapGraphics.Dispose();
 		}
 
 		private void UpdateDynamicContent()
@@ -653,6 +665,7 @@ namespace de.lorvetor.belvatra.modules.map
 				Rectangle destRect = new Rectangle(centerPixel.X-userBitmap.Width/2, centerPixel.Y-userBitmap.Height/2, userBitmap.Width, userBitmap.Height);
 				
 				screenGraphics.DrawImage(userBitmap,destRect,0,0,userBitmap.Width,userBitmap.Height,GraphicsUnit.Pixel,imageAttributes);
+				imageAttributes.Dispose();
 			}
 			else
 			{
@@ -675,6 +688,7 @@ namespace de.lorvetor.belvatra.modules.map
 					precisionBitmap.Width, precisionBitmap.Height);
 				
 				screenGraphics.DrawImage(precisionBitmap,destRect,0,0,precisionBitmap.Width,precisionBitmap.Height,GraphicsUnit.Pixel,imageAttributes);
+				imageAttributes.Dispose();
 			}
 			else
 			{
@@ -682,6 +696,7 @@ namespace de.lorvetor.belvatra.modules.map
 					m_precisionIconPosition.X,
 					m_precisionIconPosition.Y);
 			}
+			screenGraphics.Dispose();
 		}
 		
 		private void menuItem1_Click(object sender, System.EventArgs e)

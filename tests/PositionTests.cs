@@ -73,6 +73,8 @@ namespace de.lorvetor.belvatra.tests
 
 			TestHelper.Click(TestHelper.Field<RadioButton>(view, "radioButtonGPS"));
 			Assert.Equal(PositioningMethod.GPS, module.GetPosComponent().GetPositioningMethod());
+			// no serial GPS here: its port does not open
+			Assert.False(module.GetPosComponent().IsActive());
 			TestHelper.Click(TestHelper.Field<RadioButton>(view, "radioButtonFile"));
 			Assert.Equal(PositioningMethod.File, module.GetPosComponent().GetPositioningMethod());
 			CheckBox recording = TestHelper.Field<CheckBox>(view, "checkBoxRecording");
@@ -100,6 +102,11 @@ namespace de.lorvetor.belvatra.tests
 			GPPosition rmc = NMEAParser.ParseGPRMC("$GPRMC,100010.500,A,4808.2000,N,01134.6000,E,2.7,115.0,100526,,*00");
 			Assert.Equal(new double[] {10, 0, 10, 500, 2.7, 115}, new double[] {rmc.GetHour(), rmc.GetMinute(), rmc.GetSecond(), rmc.GetMillisecond(), rmc.GetSpeedN(), rmc.GetDirection()});
 			Assert.Equal(48 + 8.2 / 60, rmc.GetY(), 9);
+
+			// six-digit times, and no fix that gives no altitude
+			GPPosition noFix = NMEAParser.ParseGPGGA("$GPGGA,100005,4808.2458,N,01134.5294,E,0,00,99.9,,M,,M,,*58");
+			Assert.Equal(new double[] {5, 0, 0}, new double[] {noFix.GetSecond(), noFix.GetMillisecond(), noFix.GetZ()});
+			Assert.Equal(10, NMEAParser.ParseGPRMC("$GPRMC,100010,A,4808.2000,N,01134.6000,E,2.7,115.0,100526,,*00").GetSecond());
 
 			GPPosition gsa = NMEAParser.ParseGPGSA("$GPGSA,A,3,04,05,09,12,17,24,25,29,,,,,1.8,1.0,1.5*39");
 			Assert.Equal(new double[] {1.8, 1.0, 1.5}, new double[] {gsa.GetPrecision(), gsa.GetPrecisionHorizontal(), gsa.GetPrecisionVertical()});

@@ -122,9 +122,10 @@ namespace de.lorvetor.belvatra.modules.position
             catch
             {
             }
+            m_serialPort.DataReceived -= new SerialDataReceivedEventHandler(UpdatePosition);
             m_serialPort.DataReceived += new SerialDataReceivedEventHandler(UpdatePosition);
             
-            m_active = true;
+            m_active = m_serialPort.IsOpen;
         }
 
 
@@ -213,12 +214,15 @@ namespace de.lorvetor.belvatra.modules.position
         /// <returns>last NMEA block</returns>
         public String[] GetLastNMEABlock()
         {
-            String[] val = (String[])m_lastNMEABlock.ToArray(typeof(String));
-            
-            m_lastNMEABlock.Clear();
-            m_lastNMEABlock = new ArrayList();
-            
-            return val;
+            lock (this)
+            {
+                String[] val = (String[])m_lastNMEABlock.ToArray(typeof(String));
+                
+                m_lastNMEABlock.Clear();
+                m_lastNMEABlock = new ArrayList();
+                
+                return val;
+            }
         }
 
 
@@ -255,7 +259,10 @@ namespace de.lorvetor.belvatra.modules.position
 
                 if (m_saveOldBlocks)
                 {
-                    m_lastNMEABlock.Add(m_lastNMEA);
+                    lock (this)
+                    {
+                        m_lastNMEABlock.Add(m_lastNMEA);
+                    }
                 }
 
                 if (m_lastNMEA.StartsWith("$GPGGA") && m_nmeaSets.Contains("$GPGGA"))

@@ -53,7 +53,7 @@ namespace de.lorvetor.belvatra.modules.position
                 string hour = elem[1].Substring(0, 2);
                 string minute = elem[1].Substring(2, 2);
                 string secon = elem[1].Substring(4, 2);
-                string mili = elem[1].Substring(7);
+                string mili = elem[1].PadRight(10, '0').Substring(7, 3);
 
                 pos.SetHour(Convert.ToInt16(hour));
                 pos.SetMinute(Convert.ToInt16(minute));
@@ -70,10 +70,10 @@ namespace de.lorvetor.belvatra.modules.position
 
                 // Sometimes no Elevation is given, because no fix!!
                 string[] tmp = elem[9].Split('.');
-                double d = Convert.ToDouble(tmp[0], nfi);
+                double d = tmp[0] == "" ? 0 : Convert.ToDouble(tmp[0], nfi);
                 if(tmp.Length > 1)
                 {
-                    d+=Convert.ToDouble(tmp[1], nfi) / Math.Pow(10.0,tmp[1].Length);
+                    d+=(tmp[0].StartsWith("-") ? -1 : 1) * Convert.ToDouble(tmp[1], nfi) / Math.Pow(10.0,tmp[1].Length);
                 }
                 pos.SetZ(d);                                                // Antenna height above/below mean-sea-level (geoid),
             }
@@ -100,7 +100,7 @@ namespace de.lorvetor.belvatra.modules.position
                 string hour = elem[1].Substring(0, 2);
                 string minute = elem[1].Substring(2, 2);
                 string secon = elem[1].Substring(4, 2);
-                string mili = elem[1].Substring(7);
+                string mili = elem[1].PadRight(10, '0').Substring(7, 3);
 
                 pos.SetHour(Convert.ToInt16(hour));
                 pos.SetMinute(Convert.ToInt16(minute));

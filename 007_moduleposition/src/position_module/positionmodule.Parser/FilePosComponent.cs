@@ -145,10 +145,13 @@ namespace de.lorvetor.belvatra.modules.position
 
 		public String[] GetLastNMEABlock()
 		{
-			String[] tmpStr = (String[])m_lastNMEABlock.ToArray(typeof(String));
-			m_lastNMEABlock.Clear();
-			m_lastNMEABlock = new ArrayList();
-			return tmpStr;
+			lock (this)
+			{
+				String[] tmpStr = (String[])m_lastNMEABlock.ToArray(typeof(String));
+				m_lastNMEABlock.Clear();
+				m_lastNMEABlock = new ArrayList();
+				return tmpStr;
+			}
 		}
 
 		public float GetPrecision()
@@ -180,7 +183,10 @@ namespace de.lorvetor.belvatra.modules.position
 
 					if (m_saveOldBlocks)
 					{
-						m_lastNMEABlock.Add(m_lastNMEA);
+						lock (this)
+						{
+							m_lastNMEABlock.Add(m_lastNMEA);
+						}
 					}
 
 					if (m_lastNMEA.StartsWith("$GPGGA") && m_nmeaSets.Contains("$GPGGA"))

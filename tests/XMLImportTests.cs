@@ -106,7 +106,7 @@ namespace de.lorvetor.belvatra.tests
 			mediator.SendEvent(this, new AskForTrackEvent());
 			Assert.Null(First<SendTrackEvent>().track);
 
-			// each content is told from its root element, whatever its place in the poi
+			// each content is told from its root element, whatever its place in the poi and the declaration before it
 			mediator.SendEvent(this, new SelectedPoiEvent(new MapPoi(0, null, null)));
 			Assert.Equal(new string[] {"audio", "text", "image"}, ContentTypes(First<ShowPoiEvent>().GetPoi()));
 		}

@@ -344,7 +344,7 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
                     }
                     else
                     {
-                        if (r.Read() && r.NodeType == System.Xml.XmlNodeType.Element && r.Name.Equals(matchThis))
+                        if (r.NodeType == System.Xml.XmlNodeType.Element && r.Name.Equals(matchThis))
                         {
                             return true;
                         }
@@ -429,6 +429,7 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
             TextReader contentReader = new StreamReader(fileName, System.Text.Encoding.Default);
         
             Textz.text cont = (Textz.text) textSerializer.Deserialize(contentReader);
+            contentReader.Close();
 
             Console.WriteLine("text: " + cont.title + "\n" + cont.description);
               
@@ -452,6 +453,7 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
 			TextReader vocReader = new StreamReader(vocName);
     	
 			Vocsz.vocabulary catVoc = (Vocsz.vocabulary) vocSerializer.Deserialize(vocReader);
+			vocReader.Close();
 			Console.WriteLine(catVoc.term.Length);
 			
 			return catVoc;
@@ -507,6 +509,7 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
 			TextReader trackReader = new StreamReader(trackName);
     	
 			Trackz.gpx track = (Trackz.gpx) trackSerializer.Deserialize(trackReader);
+			trackReader.Close();
 			
 			Console.WriteLine("track: " + track.trk.Length);
 			
@@ -535,6 +538,7 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
 			TextReader poiReader = new StreamReader(poiName, System.Text.Encoding.Default);
         	
 			Poiz.poi myPoi = (Poiz.poi) poiSerializer.Deserialize(poiReader);
+			poiReader.Close();
         
 			Console.WriteLine("POI: " + myPoi.title);
       

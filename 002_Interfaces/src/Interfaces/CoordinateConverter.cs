@@ -182,8 +182,8 @@ namespace de.lorvetor.belvatra.interfaces
 				double latitude = (double)position.GetY()/degreeToRadian;
 				double nominatorAx = c * (1 - 0.75*e_square + 0.703125*Math.Pow(e_square, 2) - 0.68359375*Math.Pow(e_square, 3) + 0.67291259765625*Math.Pow(e_square, 4) - 0.6661834716796875*Math.Pow(e_square, 5));
 				double nominatorBx = 0.5*c*(0.75*e_square - 0.9375*Math.Pow(e_square, 2) + 1.025390625*Math.Pow(e_square, 3) - 1.07666015625*Math.Pow(e_square, 4) + 1.1103057861328125*Math.Pow(e_square, 5));
-				double nominatorCx = 0.25*c*(0.234375*Math.Pow(e_square, 2) - 0.41015625*Math.Pow(e_square, 3) + 0.538330078125*Math.Pow(e_square, 4) + 0.63446044921875*Math.Pow(e_square, 5));
-				double nominatorDx = 0.16666666666666666*c*(0.068359375*Math.Pow(e_square, 3) - 0.538330078125*Math.Pow(e_square, 4) + 0.23792266845703125*Math.Pow(e_square, 5));
+				double nominatorCx = 0.25*c*(0.234375*Math.Pow(e_square, 2) - 0.41015625*Math.Pow(e_square, 3) + 0.538330078125*Math.Pow(e_square, 4) - 0.63446044921875*Math.Pow(e_square, 5));
+				double nominatorDx = 0.16666666666666666*c*(0.068359375*Math.Pow(e_square, 3) - 0.15380859375*Math.Pow(e_square, 4) + 0.23792266845703125*Math.Pow(e_square, 5));
 				double nominatorEx = 0.125*c*(0.01922607421875*Math.Pow(e_square, 4) - 0.0528717041015625*Math.Pow(e_square, 5));
 				double nominatorFx = 0.1*c*(0.00528717041015625*Math.Pow(e_square, 5));
 				double y = (nominatorAx*latitude - nominatorBx*Math.Sin(2*latitude) + nominatorCx*Math.Sin(4*latitude) - 

@@ -52,7 +52,7 @@ namespace de.lorvetor.belvatra.mediator
 			m_paths = new ArrayList ();
 			for (int i = 0; i < copyCfg.CountPaths(); ++i)
 			{
-				m_paths.Add (copyCfg.GetPathAt (i));
+				m_paths.Add (new PathFieldContent (copyCfg.GetPathAt (i).substitutionPathType, copyCfg.GetPathAt (i).substitutionString, copyCfg.GetPathAt (i).realPath));
 			}
 			m_valuePrefix = copyCfg.GetValuePrefix ();
 			m_substitutionPathPrefix = copyCfg.GetSubstitutionPathPrefix ();

@@ -24,3 +24,9 @@ int CreateProcess(const char *imageName, const char *cmdLine, void *processAttri
 	fflush(stdout);
 	return 1;
 }
+
+/* CreateProcess above gives no handles: there is nothing to close. */
+int CloseHandle(void *handle)
+{
+	return 1;
+}

@@ -47,6 +47,9 @@ public class MultimediaModuleView :System.Windows.Forms.Form
         [DllImport("CoreDll.Dll")]
         static extern int WaitForSingleObject(IntPtr Handle, int Wait);
 
+        [DllImport("CoreDll.Dll")]
+        static extern int CloseHandle(IntPtr Handle);
+
         // Declare the Win32 API function
         [DllImport("coredll")]
         public static extern IntPtr FindWindow(
@@ -75,9 +78,13 @@ public class MultimediaModuleView :System.Windows.Forms.Form
                   pi = new ProcessInfo();
              }
              byte[] array = new byte[128];
-             CreateProcess(ExeName, CmdLine, IntPtr.Zero,IntPtr.Zero,
+             int result = CreateProcess(ExeName, CmdLine, IntPtr.Zero,IntPtr.Zero,
                 0,0,IntPtr.Zero,IntPtr.Zero,array,pi);
-            return true;
+             if (result != 0) {
+                 CloseHandle(pi.hThread);
+                 CloseHandle(pi.hProcess);
+             }
+            return result != 0;
         }
 
         internal void showAudio(audio a, string html)
@@ -347,6 +354,8 @@ public void ShowPage(Uri page)
             makeImageVisible();
             ImageTitle.Text = title;
             ImageDescription.Text = desc;
+            if (ImagePictureBox.Image != null)
+                ImagePictureBox.Image.Dispose();
             ImagePictureBox.Image = new Bitmap(fileName);
 
         }

@@ -18,7 +18,7 @@ namespace de.lorvetor.belvatra.interfaces
 		private double m_helmert_roty; // rotation (in arc seconds) of y
 		private double m_helmert_rotz; // rotation (in arc seconds) of z
 		private double m_helmert_dm; // shift factor
-		private double m_add1; // a constant added to y
+		private double m_meridianAdd; // a constant added to x (easting)
 
 		public CoordinateConverter(IConfiguration config)
 		{
@@ -35,7 +35,7 @@ namespace de.lorvetor.belvatra.interfaces
 			m_helmert_rotz = m_config.GetValueAsDouble("Coordinate", "helmert_rotz");
 			m_helmert_dm = m_config.GetValueAsDouble("Coordinate", "helmert_dm_sub1");
 			m_helmert_dm -= m_config.GetValueAsDouble("Coordinate", "helmert_dm_sub2");
-			m_add1 = m_config.GetValueAsDouble("Coordinate", "meridian_add");
+			m_meridianAdd = m_config.GetValueAsDouble("Coordinate", "meridian_add");
 
 			m_config.ClearDocument();
 		}
@@ -136,27 +136,27 @@ namespace de.lorvetor.belvatra.interfaces
 				// method of Gudermann is used
 				// calculation parameter ellipsoid
 				double degreeToRadian = 57.29577951308232;
-				double latitude_no_y9 = 45.0/degreeToRadian;
-				double s_satz9 = Math.Sin(latitude_no_y9);
+				double latitude = 45.0/degreeToRadian;
+				double sinLatitude = Math.Sin(latitude);
 				double e_square = (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a - m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b) / (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a);	
 				double height = 0; // height
 				double temp = Math.Sqrt(position.GetX()*position.GetX() + position.GetY()*position.GetY());
 				// iterate latitude
 				for(int pos = 0; pos < 6; pos++)
 				{
-					latitude_no_y9 = Math.Atan(position.GetZ()/(temp)/(1 - (e_square * (m_target_ellipsoid_halfaxis_a/(Math.Sqrt(1-e_square*(s_satz9*s_satz9)))))/((temp)/Math.Cos(latitude_no_y9))));
-					s_satz9 = Math.Sin(latitude_no_y9);
+					latitude = Math.Atan(position.GetZ()/(temp)/(1 - (e_square * (m_target_ellipsoid_halfaxis_a/(Math.Sqrt(1-e_square*(sinLatitude*sinLatitude)))))/((temp)/Math.Cos(latitude))));
+					sinLatitude = Math.Sin(latitude);
 					// parameter height
-					height = (temp)/Math.Cos(latitude_no_y9)-m_target_ellipsoid_halfaxis_a/Math.Sqrt(1-e_square*(s_satz9*s_satz9));
+					height = (temp)/Math.Cos(latitude)-m_target_ellipsoid_halfaxis_a/Math.Sqrt(1-e_square*(sinLatitude*sinLatitude));
 				}
 
 				// parameter longitude
-				double longitude_no_x9 = Math.Atan(position.GetY()/position.GetX());
+				double longitude = Math.Atan(position.GetY()/position.GetX());
 				
 				// set position info
                 position.SetCoordinateType(CoordinateType.G);	
-				position.SetX(longitude_no_x9*degreeToRadian);
-				position.SetY(latitude_no_y9*degreeToRadian);
+				position.SetX(longitude*degreeToRadian);
+				position.SetY(latitude*degreeToRadian);
 				position.SetZ(height);
 			}
 		}
@@ -179,7 +179,7 @@ namespace de.lorvetor.belvatra.interfaces
 				double degreeToRadian = 57.29577951308232;
 				double e_square = (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a - m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b) / (m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b);
 				double c = m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a / m_target_ellipsoid_halfaxis_b;
-				double latitude = (double)position.GetY()/degreeToRadian;
+				double latitude = position.GetY()/degreeToRadian;
 				double nominatorAx = c * (1 - 0.75*e_square + 0.703125*Math.Pow(e_square, 2) - 0.68359375*Math.Pow(e_square, 3) + 0.67291259765625*Math.Pow(e_square, 4) - 0.6661834716796875*Math.Pow(e_square, 5));
 				double nominatorBx = 0.5*c*(0.75*e_square - 0.9375*Math.Pow(e_square, 2) + 1.025390625*Math.Pow(e_square, 3) - 1.07666015625*Math.Pow(e_square, 4) + 1.1103057861328125*Math.Pow(e_square, 5));
 				double nominatorCx = 0.25*c*(0.234375*Math.Pow(e_square, 2) - 0.41015625*Math.Pow(e_square, 3) + 0.538330078125*Math.Pow(e_square, 4) - 0.63446044921875*Math.Pow(e_square, 5));
@@ -201,18 +201,17 @@ namespace de.lorvetor.belvatra.interfaces
 				double nominatorIPh = 0.041666666666666664*nominatorDPh*Math.Sin(latitude)*nominatorEPh*nominatorEPh*nominatorEPh*(5 - nominatorAPh*nominatorAPh + 9*nominatorCPh*nominatorCPh + 4*nominatorCPh*nominatorCPh*nominatorCPh*nominatorCPh);
 				double nominatorJPh = 0.008333333333333333*nominatorDPh*nominatorEPh*nominatorEPh*nominatorEPh*nominatorEPh*nominatorEPh*(5 - 18*nominatorAPh*nominatorAPh + nominatorAPh*nominatorAPh*nominatorAPh*nominatorAPh + 14*nominatorCPh*nominatorCPh - 58*nominatorCPh*nominatorCPh*nominatorAPh*nominatorAPh + 13*nominatorCPh*nominatorCPh*nominatorCPh*nominatorCPh - 64*nominatorCPh*nominatorCPh*nominatorCPh*nominatorCPh*nominatorAPh*nominatorAPh);
 
-				double add1 = m_add1;
 				double m = 3*Math.Round(position.GetX()/3);
-				double add2 = m/3*1000000;
-				double longitude = ((double)position.GetX() - m); // parameter
+				double zoneAdd = m/3*1000000;
+				double longitude = (position.GetX() - m); // parameter
 				longitude /= degreeToRadian;
-				double zw8 = y+nominatorGPh*longitude*longitude+nominatorIPh*longitude*longitude*longitude*longitude;
-				double zw9 = nominatorFPh*longitude+nominatorHPh*longitude*longitude*longitude+nominatorJPh*longitude*longitude*longitude*longitude*longitude+add1+add2;
+				double northing = y+nominatorGPh*longitude*longitude+nominatorIPh*longitude*longitude*longitude*longitude;
+				double easting = nominatorFPh*longitude+nominatorHPh*longitude*longitude*longitude+nominatorJPh*longitude*longitude*longitude*longitude*longitude+m_meridianAdd+zoneAdd;
 
                 // set position info
                 position.SetCoordinateType(CoordinateType.GK);
-				position.SetY(zw8);
-				position.SetX(zw9);
+				position.SetY(northing);
+				position.SetX(easting);
 			}
 		}
 	}

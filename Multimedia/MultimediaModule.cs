@@ -311,12 +311,12 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
             return "Sorry, no audio yet available";
         }
 
-        fileName = "file://" + fileName.Replace((char)92, (char)47);
+        fileName = "file://" + fileName.Replace('\\', '/');
 
 
-        String po = createAudioEmbed("6BF52A52-394A-11d3-B153-00C04F79FAA6", fileName);
-        po += "<br>" + createAudioEmbed("22D6F312-B0F6-11D0-94AB-0080C74C7E95", fileName);
-        return po;
+        String html = createAudioEmbed("6BF52A52-394A-11d3-B153-00C04F79FAA6", fileName);
+        html += "<br>" + createAudioEmbed("22D6F312-B0F6-11D0-94AB-0080C74C7E95", fileName);
+        return html;
     }
 
     private static String createAudioEmbed(String classID, String audioPath)

@@ -111,7 +111,7 @@ public class MultimediaModuleView :System.Windows.Forms.Form
         }
 
 
-#region Boilerplate.config;
+#region Windows Form Designer generated code
         protected override void Dispose( bool disposing )
         {
             if( disposing )
@@ -293,7 +293,7 @@ public class MultimediaModuleView :System.Windows.Forms.Form
             this.ResumeLayout(false);
 
         }
-#endregion     Boilerplate;
+#endregion
 
 public MultimediaModuleView(MultimediaModule parent, IConfiguration config)
 {
@@ -309,11 +309,11 @@ public MultimediaModuleView(MultimediaModule parent, IConfiguration config)
 
 public void SetLanguage(string language)
 {
-    string sloveneLocation = "translation_" + language;
+    string section = "translation_" + language;
 
     m_config.ClearDocument();
 }
-#region translation_private;
+#region view methods
 
 public void ShowPage(Uri page)
 {
@@ -360,7 +360,7 @@ public void ShowPage(Uri page)
 
         }
 
-public void beep(object sender, WebBrowserDocumentCompletedEventArgs e)
+public void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
 {
     webBrowser1.Stop();
 }
@@ -422,7 +422,7 @@ private void menuItem1_Click(object sender, System.EventArgs e)
 
     this.Hide();
 }
-#endregion;
+#endregion
 
 private void MultimediaModuleView_Load(object sender, System.EventArgs e)
 {

@@ -775,7 +775,7 @@ namespace de.lorvetor.belvatra.modules.map
 			int coordX = -1 * System.Convert.ToInt32((mapRect.X - screenRect.X)/m_cmpp) + clickX;
 			int coordY = -1 * System.Convert.ToInt32((screenRect.Bottom - mapRect.Bottom) /m_cmpp) + clickY;
 
-			ArrayList poisClicker = new ArrayList();
+			ArrayList clickedPois = new ArrayList();
 
 			MapPoi[] pois = m_parent.GetStaticObjectManager().GetPois();
 			for(int i=0; i<pois.Length; i++)
@@ -791,18 +791,18 @@ namespace de.lorvetor.belvatra.modules.map
 						if(icon.GetIconBitmap().GetPixel(icon.GetTransparencyPoint().X,icon.GetTransparencyPoint().Y)
 							!= icon.GetIconBitmap().GetPixel(coordX - poiRect.X, coordY - poiRect.Y))
 						{
-							poisClicker.Add(pois[i]);
+							clickedPois.Add(pois[i]);
 						}
 					}
 					else
 					{
-						poisClicker.Add(pois[i]);
+						clickedPois.Add(pois[i]);
 					}
 				}
 			}
-			if(poisClicker.Count>0)
+			if(clickedPois.Count>0)
 			{
-				return (MapPoi[])poisClicker.ToArray(typeof(MapPoi));
+				return (MapPoi[])clickedPois.ToArray(typeof(MapPoi));
 			}
 			return null;
 

@@ -52,13 +52,13 @@ namespace de.lorvetor.belvatra.modules.position
 
                 string hour = elem[1].Substring(0, 2);
                 string minute = elem[1].Substring(2, 2);
-                string secon = elem[1].Substring(4, 2);
-                string mili = elem[1].PadRight(10, '0').Substring(7, 3);
+                string second = elem[1].Substring(4, 2);
+                string millisecond = elem[1].PadRight(10, '0').Substring(7, 3);
 
                 pos.SetHour(Convert.ToInt16(hour));
                 pos.SetMinute(Convert.ToInt16(minute));
-                pos.SetSecond(Convert.ToInt16(secon));
-                pos.SetMillisecond(Convert.ToInt16(mili));
+                pos.SetSecond(Convert.ToInt16(second));
+                pos.SetMillisecond(Convert.ToInt16(millisecond));
 
                 pos.SetY(ParseLatitude(elem[2]));                           // Latitude 4807.038; 48 degrees 07.038' 09? ,
                 pos.SetLatitudeDirection(elem[3][0]);                       // N                ,
@@ -99,13 +99,13 @@ namespace de.lorvetor.belvatra.modules.position
                 //elem[1]     UTC time, hh:mm:ss (current), ,
                 string hour = elem[1].Substring(0, 2);
                 string minute = elem[1].Substring(2, 2);
-                string secon = elem[1].Substring(4, 2);
-                string mili = elem[1].PadRight(10, '0').Substring(7, 3);
+                string second = elem[1].Substring(4, 2);
+                string millisecond = elem[1].PadRight(10, '0').Substring(7, 3);
 
                 pos.SetHour(Convert.ToInt16(hour));
                 pos.SetMinute(Convert.ToInt16(minute));
-                pos.SetSecond(Convert.ToInt16(secon));
-                pos.SetMillisecond(Convert.ToInt16(mili));
+                pos.SetSecond(Convert.ToInt16(second));
+                pos.SetMillisecond(Convert.ToInt16(millisecond));
                 pos.SetY(ParseLatitude(elem[3]));
                 pos.SetLatitudeDirection(elem[4][0]);                       //  N,	
                 pos.SetX(ParseLongitude(elem[5]));                          //  01131.000,  	

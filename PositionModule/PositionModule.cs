@@ -75,7 +75,7 @@ namespace de.lorvetor.belvatra.modules.position
 
             m_comport = m_configuration.GetValueAsString("GPS","Port");
             m_baudrate = m_configuration.GetValueAsInt32("GPS","baudrate");
-			m_updateTime = (int)configuration.GetValueAsInt32("General","SendTime");
+			m_updateTime = configuration.GetValueAsInt32("General","SendTime");
 
 
 			if (m_configuration.GetValueAsString("GPS","Active") == "1")

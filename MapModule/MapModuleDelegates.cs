@@ -4,7 +4,7 @@ namespace de.lorvetor.belvatra.modules.map
 	internal delegate void MapModuleUpdatePrecision(double precision);
 	internal delegate void MapModuleUpdateStaticContent();
 	internal delegate void MapModuleClearMap();
-	internal delegate void MapModuleInsertMapImagestring(string mapImagePath, int insX ,int insY);
+	internal delegate void MapModuleInsertMapImage(string mapImagePath, int insX ,int insY);
 	internal delegate void MapModuleShowPosition(string info, double gkx, double gky);
 	internal delegate void MapModuleUpdateView();
 	internal delegate void MapModuleAddStaticPoi(helper.MapPoi poi);

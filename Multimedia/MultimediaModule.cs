@@ -113,7 +113,7 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
             }
             else if (currentPoiImageContentList != null && currentPoiImageContentList.Count > 0)
             {
-                initialContent = (Icontent)currentPoiImageContentList[0];
+                initialContent = currentPoiImageContentList[0];
             }
 
             if (initialContent == null)
@@ -164,13 +164,11 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
         if (currentContent != null && currentContent.GetType().Equals(typeof(image)))
         {
             image imageContent = (image)currentContent;
-            String file = imageContent.fileName;
             m_view.showImage(imageContent.title, imageContent.description, imageContent.fileName);
         }
         else //anything other than an image:
         {
-            String s = "";
-            s += createHTML(currentContent);
+            String s = createHTML(currentContent);
 
             if (currentContent != null && currentContent.GetType().Equals(typeof(audio)))
             {
@@ -244,7 +242,7 @@ using de.lorvetor.belvatra.XMLImportBelmevia;
                 if (ic.GetType().Equals(typeof(de.lorvetor.belvatra.XMLImportBelmevia.Content.Text.text)))
                 {
                     text t = (text)ic;
-                    currentPoiTextualContentList.Add((Icontent)t);
+                    currentPoiTextualContentList.Add(t);
                 }
                 if (ic.GetType().Equals(typeof(de.lorvetor.belvatra.XMLImportBelmevia.Content.Image.image)))
                 {

@@ -309,12 +309,12 @@ namespace de.lorvetor.belvatra.XMLImportBelmevia
         {
             if (r.NodeType == System.Xml.XmlNodeType.Element || r.NodeType == System.Xml.XmlNodeType.EndElement)
             {
-                result += r.Name.ToString();
+                result += r.Name;
                 if (r.Read())
                 {
                     if (r.NodeType == System.Xml.XmlNodeType.Element || r.NodeType == System.Xml.XmlNodeType.EndElement)
                     {
-                        result += r.Name.ToString();
+                        result += r.Name;
                     }
                 }
             }

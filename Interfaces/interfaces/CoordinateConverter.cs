@@ -49,9 +49,9 @@ namespace de.lorvetor.belvatra.interfaces
 			// only if position is geocentric make the conversion
 			if(position.GetCoordinateType() == CoordinateType.GC)
 			{
-				double degreeToRadian = 57.29577951308232;
-				double longitude = position.GetX()/degreeToRadian; // x = longitude
-				double latitude = position.GetY()/degreeToRadian; // y = latitude
+				double degreesPerRadian = 57.29577951308232;
+				double longitude = position.GetX()/degreesPerRadian; // x = longitude
+				double latitude = position.GetY()/degreesPerRadian; // y = latitude
 				double height = position.GetZ(); // z = height
 
 				double sinLatitude = Math.Sin(latitude);
@@ -135,8 +135,8 @@ namespace de.lorvetor.belvatra.interfaces
 			{
 				// method of Gudermann is used
 				// calculation parameter ellipsoid
-				double degreeToRadian = 57.29577951308232;
-				double latitude = 45.0/degreeToRadian;
+				double degreesPerRadian = 57.29577951308232;
+				double latitude = 45.0/degreesPerRadian;
 				double sinLatitude = Math.Sin(latitude);
 				double e_square = (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a - m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b) / (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a);	
 				double height = 0; // height
@@ -155,8 +155,8 @@ namespace de.lorvetor.belvatra.interfaces
 				
 				// set position info
                 position.SetCoordinateType(CoordinateType.G);	
-				position.SetX(longitude*degreeToRadian);
-				position.SetY(latitude*degreeToRadian);
+				position.SetX(longitude*degreesPerRadian);
+				position.SetY(latitude*degreesPerRadian);
 				position.SetZ(height);
 			}
 		}
@@ -176,10 +176,10 @@ namespace de.lorvetor.belvatra.interfaces
 			// only if position is geographical make the conversion
 			if(position.GetCoordinateType() == CoordinateType.G)
 			{
-				double degreeToRadian = 57.29577951308232;
+				double degreesPerRadian = 57.29577951308232;
 				double e_square = (m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a - m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b) / (m_target_ellipsoid_halfaxis_b * m_target_ellipsoid_halfaxis_b);
 				double c = m_target_ellipsoid_halfaxis_a * m_target_ellipsoid_halfaxis_a / m_target_ellipsoid_halfaxis_b;
-				double latitude = position.GetY()/degreeToRadian;
+				double latitude = position.GetY()/degreesPerRadian;
 				double nominatorAx = c * (1 - 0.75*e_square + 0.703125*Math.Pow(e_square, 2) - 0.68359375*Math.Pow(e_square, 3) + 0.67291259765625*Math.Pow(e_square, 4) - 0.6661834716796875*Math.Pow(e_square, 5));
 				double nominatorBx = 0.5*c*(0.75*e_square - 0.9375*Math.Pow(e_square, 2) + 1.025390625*Math.Pow(e_square, 3) - 1.07666015625*Math.Pow(e_square, 4) + 1.1103057861328125*Math.Pow(e_square, 5));
 				double nominatorCx = 0.25*c*(0.234375*Math.Pow(e_square, 2) - 0.41015625*Math.Pow(e_square, 3) + 0.538330078125*Math.Pow(e_square, 4) - 0.63446044921875*Math.Pow(e_square, 5));
@@ -204,7 +204,7 @@ namespace de.lorvetor.belvatra.interfaces
 				double m = 3*Math.Round(position.GetX()/3);
 				double zoneAdd = m/3*1000000;
 				double longitude = (position.GetX() - m); // parameter
-				longitude /= degreeToRadian;
+				longitude /= degreesPerRadian;
 				double northing = y+nominatorGPh*longitude*longitude+nominatorIPh*longitude*longitude*longitude*longitude;
 				double easting = nominatorFPh*longitude+nominatorHPh*longitude*longitude*longitude+nominatorJPh*longitude*longitude*longitude*longitude*longitude+m_meridianAdd+zoneAdd;
 
